@@ -60,6 +60,19 @@ namespace NETAudio.Tests
             Ui(() => typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Get<Control>(name), new object[] { EventArgs.Empty }));
         }
 
+        public void WaitForSpeakers(int count, string what)
+        {
+            WaitFor(() => Get<ListView>("servicesList").Items.Count == count, what);
+        }
+
+        /// <summary>
+        /// Selects the first speaker in the list, as a user's click does.
+        /// </summary>
+        public void SelectFirst()
+        {
+            Ui(() => Get<ListView>("servicesList").Items[0].Selected = true);
+        }
+
         public string[] Items(string list)
         {
             return Ui(() => Get<ListView>(list).Items.Cast<ListViewItem>().Select(item => item.Text).ToArray());

@@ -51,10 +51,10 @@ namespace NETAudio.Tests
             using (thishost == null ? null : Publisher.Service("ThisHost<*>" + thishost + ":47003", 47003))
             using (Publisher.Service("Den<*>127.0.0.2:47010", 47010))
             {
-                player.WaitFor(() => player.Get<ListView>("servicesList").Items.Count == 1, "the first speaker");
+                player.WaitForSpeakers(1, "the first speaker");
                 using (Publisher.Service("Kitchen<*>127.0.0.2:47020", 47020))
                 {
-                    player.WaitFor(() => player.Get<ListView>("servicesList").Items.Count == 2, "the second speaker");
+                    player.WaitForSpeakers(2, "the second speaker");
                     Assert.Equal("Speaker/s Added", player.Text("Status"));
                     Thread.Sleep(1000);
                     Assert.Equal(new[] { "Den", "Kitchen" }, player.Items("servicesList"));
@@ -71,8 +71,8 @@ namespace NETAudio.Tests
             using (Publisher kitchen = Publisher.Service("Kitchen<*>127.0.0.2:47030", 47030))
             {
                 using (Publisher.Service("Den<*>127.0.0.2:47040", 47040))
-                    player.WaitFor(() => player.Get<ListView>("servicesList").Items.Count == 2, "both speakers");
-                player.WaitFor(() => player.Get<ListView>("servicesList").Items.Count == 1, "the speaker to go");
+                    player.WaitForSpeakers(2, "both speakers");
+                player.WaitForSpeakers(1, "the speaker to go");
                 Assert.Equal("Speaker/s Removed", player.Text("Status"));
                 Assert.Equal(new[] { "Kitchen" }, player.Items("servicesList"));
                 Assert.Equal(new[] { "Kitchen<*>127.0.0.2:47030" }, player.Items("servicesList_IPPort"));
@@ -89,11 +89,11 @@ namespace NETAudio.Tests
             using (Player player = new Player())
             using (Publisher.Service("Den<*>127.0.0.2:47050", 47050))
             {
-                player.WaitFor(() => player.Get<ListView>("servicesList").Items.Count == 1, "the speaker");
+                player.WaitForSpeakers(1, "the speaker");
                 player.Click("RefreshButton");
                 Assert.Empty(player.Items("servicesList"));
                 Assert.Empty(player.Items("servicesList_IPPort"));
-                player.WaitFor(() => player.Get<ListView>("servicesList").Items.Count == 1, "the speaker to come back");
+                player.WaitForSpeakers(1, "the speaker to come back");
                 Assert.Equal(new[] { "Den<*>127.0.0.2:47050" }, player.Items("servicesList_IPPort"));
             }
         }
@@ -105,8 +105,8 @@ namespace NETAudio.Tests
             {
                 using (Player player = new Player())
                 {
-                    player.WaitFor(() => player.Get<ListView>("servicesList").Items.Count == 1, "the speaker");
-                    player.Ui(() => player.Get<ListView>("servicesList").Items[0].Selected = true);
+                    player.WaitForSpeakers(1, "the speaker");
+                    player.SelectFirst();
                     Assert.Equal("http://127.0.0.2:47061", player.Text("comboBoxURL"));
                     string text = player.Text("textBox1");
                     Assert.Contains("URL: http://127.0.0.2:47061", text);
@@ -139,8 +139,8 @@ namespace NETAudio.Tests
             using (Player player = new Player())
             using (Publisher.Service("Mute<*>127.0.0.2:47070", 47070))
             {
-                player.WaitFor(() => player.Get<ListView>("servicesList").Items.Count == 1, "the speaker");
-                player.Ui(() => player.Get<ListView>("servicesList").Items[0].Selected = true);
+                player.WaitForSpeakers(1, "the speaker");
+                player.SelectFirst();
                 Assert.Equal("AUDIO STREAM ERROR", player.Text("Status"));
                 Assert.Equal(Red, player.Led());
             }
@@ -153,11 +153,11 @@ namespace NETAudio.Tests
             {
                 using (Publisher.Speaker("Den", 47080))
                 {
-                    player.WaitFor(() => player.Get<ListView>("servicesList").Items.Count == 1, "the speaker");
-                    player.Ui(() => player.Get<ListView>("servicesList").Items[0].Selected = true);
+                    player.WaitForSpeakers(1, "the speaker");
+                    player.SelectFirst();
                     Assert.Equal(Green, player.Led());
                 }
-                player.WaitFor(() => player.Get<ListView>("servicesList").Items.Count == 0, "the speaker to go");
+                player.WaitForSpeakers(0, "the speaker to go");
                 Assert.Equal(Red, player.Led());
             }
         }
