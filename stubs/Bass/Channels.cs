@@ -248,10 +248,15 @@ namespace Un4seen.Bass
 
         private byte[] ReadAudio(int length)
         {
+            return ReadExactly(length, ReadAudio);
+        }
+
+        private static byte[] ReadExactly(int length, Func<byte[], int, int, int> read)
+        {
             byte[] data = new byte[length];
             for (int done = 0; done < length; )
             {
-                int n = ReadAudio(data, done, length - done);
+                int n = read(data, done, length - done);
                 if (n == 0)
                     throw new EndOfStreamException();
                 done += n;
@@ -286,14 +291,7 @@ namespace Un4seen.Bass
                 throw new EndOfStreamException();
             if (size == 0)
                 return;
-            byte[] block = new byte[size * 16];
-            for (int done = 0, n; done < block.Length; done += n)
-            {
-                n = net.Read(block, done, block.Length - done);
-                if (n == 0)
-                    throw new EndOfStreamException();
-            }
-            string text = Latin1.GetString(block).TrimEnd('\0');
+            string text = Latin1.GetString(ReadExactly(size * 16, net.Read)).TrimEnd('\0');
             Tuple<BASSSync, SYNCPROC, IntPtr>[] set;
             lock (this)
             {
@@ -347,9 +345,9 @@ namespace Un4seen.Bass
                         Monitor.Wait(this);
                         continue;
                     }
-                    int n = Math.Min(length - done, buffer.Length - count);
-                    n = Math.Min(n, buffer.Length - (head + count) % buffer.Length);
-                    Array.Copy(data, done, buffer, (head + count) % buffer.Length, n);
+                    int tail = (head + count) % buffer.Length;
+                    int n = Math.Min(length - done, Math.Min(buffer.Length - count, buffer.Length - tail));
+                    Array.Copy(data, done, buffer, tail, n);
                     count += n;
                     downloaded += n;
                     done += n;
