@@ -395,9 +395,9 @@ namespace Un4seen.Bass
             {
                 client.Client.Shutdown(SocketShutdown.Both);
             }
-            catch (SocketException)
+            catch (Exception e) when (e is SocketException || e is ObjectDisposedException)
             {
-                // already closed
+                // already closed, or the download ended and closed it
             }
             client.Close();
         }
