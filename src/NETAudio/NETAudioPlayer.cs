@@ -1374,7 +1374,7 @@ namespace NETAudio
 
         /// <summary>
         /// Runs every 30 ms. Each 16-bit word of the level is scaled to percent, then rounded to a
-        /// count of lit segments.
+        /// count of lit segments, one for each 10%.
         /// </summary>
         private void VolumeLevelTimer_Tick(object sender, EventArgs e)
         {
@@ -1398,14 +1398,14 @@ namespace NETAudio
                 float LeftPower = Utils.HighWord32(level); //Retrieve left level
                 LeftPower = (LeftPower / 32767) * 100; //Percentage conversion
 
-                int RightChannel = (int)Math.Round(LeftPower); //Round them up before feeding them to the loop
-                int LeftChannel = (int)Math.Round(RightPower);
+                int RightChannel = (int)Math.Round(LeftPower / 10); //One segment for each 10%, rounded before feeding them to the loop
+                int LeftChannel = (int)Math.Round(RightPower / 10);
 
                 //Very crude algorythm to transform values into a bargraph 
 
-                if ((LeftPower >= 0) && (LeftPower < 10))
+                if ((RightChannel >= 0) && (RightChannel <= 10))
                 {
-                    //When volume is between 0 and 9%
+                    //When volume fills between 0 and 10 segments
                     for (d = 0; d < RightChannel; d++) //Turn on VU-meters as long as counter is lower than the value retrieved
                     {
                         _rightVolume[d].Visible = true;
@@ -1416,7 +1416,7 @@ namespace NETAudio
                     }
                 }
 
-                if ((RightPower >= 0) && (RightPower < 10)) //Repeat for the left channel.
+                if ((LeftChannel >= 0) && (LeftChannel <= 10)) //Repeat for the left channel.
                 {
                     for (d = 0; d < LeftChannel; d++)
                     {

@@ -83,8 +83,8 @@ namespace Speaker
                         for (long due = (time.ElapsedMilliseconds + BurstSeconds * 1000) * Rate / 1000; frame < due; frame++)
                         {
                             double s = Math.Sin(2 * Math.PI * 440 * frame / Rate);
-                            w.Write((short)(s * 0.08 * 32767));
-                            w.Write((short)(s * 0.04 * 32767));
+                            w.Write((short)(s * 0.8 * 32767));
+                            w.Write((short)(s * 0.4 * 32767));
                         }
                         byte[] audio = wave.ToArray();
                         wave.SetLength(0);
