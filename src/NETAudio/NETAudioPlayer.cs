@@ -1068,8 +1068,8 @@ namespace NETAudio
                     while (true)
                     {
                         // Needed because net pre-buffering is set to 0 in NetRadio_Load. The loop
-                        // runs on the UI thread and returns only when the threshold is reached or
-                        // -1 comes back.
+                        // runs on the UI thread, letting it paint and answer between polls, and
+                        // returns only when the threshold is reached or -1 comes back.
                         long filelen = Bass.BASS_StreamGetFilePosition(_Stream, BASSStreamFilePosition.BASS_FILEPOS_END);
                         if (filelen == -1)
                             break;  // something's gone wrong!
@@ -1080,6 +1080,7 @@ namespace NETAudio
                             break;
                         this.Status.Text = string.Format("BUFFERING {0}%", progress);
                         this.ActivityLED.Image = Properties.Resources.led_amber_10;
+                        Application.DoEvents();
                     }
                 }
                 else
@@ -1093,6 +1094,7 @@ namespace NETAudio
                             break;  // done, or something's gone wrong!
                         this.Status.Text = string.Format("BUFFERING {0}%", tmp);
                         this.ActivityLED.Image = Properties.Resources.led_amber_10;
+                        Application.DoEvents();
                     }
                 }
 

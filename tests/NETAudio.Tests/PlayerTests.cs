@@ -1,7 +1,10 @@
 using System;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
@@ -143,6 +146,47 @@ namespace NETAudio.Tests
                 player.SelectFirst();
                 Assert.Equal("AUDIO STREAM ERROR", player.Text("Status"));
                 Assert.Equal(Red, player.Led());
+            }
+        }
+
+        [Fact]
+        public void AStreamThatStallsWhileBufferingLeavesTheWindowAnswering()
+        {
+            TcpListener server = new TcpListener(IPAddress.Parse("127.0.0.2"), 47091);
+            server.Start();
+            using (Player player = new Player())
+            using (Publisher.Service("Slow<*>127.0.0.2:47090", 47090))
+            {
+                player.WaitForSpeakers(1, "the speaker");
+                player.Form.BeginInvoke((Action)(() => player.Get<ListView>("servicesList").Items[0].Selected = true));
+                for (int i = 0; !server.Pending(); i++)
+                {
+                    Assert.True(i < 100, "the player did not connect");
+                    Thread.Sleep(100);
+                }
+                using (TcpClient client = server.AcceptTcpClient())
+                {
+                    // A WAVE stream of unknown length that sends 25 ms of sound and then nothing.
+                    BinaryWriter w = new BinaryWriter(client.GetStream());
+                    w.Write(Encoding.ASCII.GetBytes("ICY 200 OK\r\n\r\nRIFF"));
+                    w.Write(-1);
+                    w.Write(Encoding.ASCII.GetBytes("WAVEfmt "));
+                    w.Write(16);
+                    w.Write((short)1);
+                    w.Write((short)2);
+                    w.Write(48000);
+                    w.Write(192000);
+                    w.Write((short)4);
+                    w.Write((short)16);
+                    w.Write(Encoding.ASCII.GetBytes("data"));
+                    w.Write(-1);
+                    w.Write(new byte[4800]);
+                    IAsyncResult status = player.Form.BeginInvoke((Func<string>)(() => player.Get<Label>("Status").Text));
+                    Assert.True(status.AsyncWaitHandle.WaitOne(5000), "the window froze while buffering");
+                    Assert.StartsWith("BUFFERING ", (string)player.Form.EndInvoke(status));
+                }
+                player.WaitFor(() => player.Led() == Green, "the stream to play once its sender closes");
+                server.Stop();
             }
         }
 
