@@ -148,7 +148,9 @@ namespace NETAudio
             string password; // NetService Name is a string comprised of name,password,IP,PORT.(the string beginning with <*> is extracted from the full NetService Name property.)
             string ip; // net address
             int port;
-            if (!TryParseServiceName(service.Name, out password, out ip, out port))
+            bool listed = TryParseServiceName(service.Name, out password, out ip, out port);
+            // A skipped service that ends a batch still lets the waiting ones through.
+            if (!listed && (moreComing || waitingAdd.Count == 0))
             {
                 return;
             }
@@ -166,7 +168,8 @@ namespace NETAudio
                 }
             }
             // Check if the speaker is on this host, dont list it to itself
-            if (thishost != ip)
+            listed = listed && thishost != ip;
+            if (listed || !moreComing)
             {
                 // Both items Tag the same NetService, so the remove handler can find them in each
                 // list by reference.
@@ -200,8 +203,11 @@ namespace NETAudio
                     }
                     // The service that ended the batch goes in last, after those still waiting,
                     // keeping arrival order in both lists.
-                    servicesList.Items.Add(add);
-                    servicesList_IPPort.Items.Add(ipadd);
+                    if (listed)
+                    {
+                        servicesList.Items.Add(add);
+                        servicesList_IPPort.Items.Add(ipadd);
+                    }
                     servicesList.EndUpdate();
 					servicesList_IPPort.EndUpdate();
                 }
