@@ -70,7 +70,7 @@ namespace NETAudio
             // productNameLabel
             // 
             this.productNameLabel.BackColor = System.Drawing.SystemColors.Control;
-            this.productNameLabel.Font = new System.Drawing.Font("C:\\WINDOWS\\Fonts\\ELEPHNT.TTF", 30F);
+            this.productNameLabel.Font = new System.Drawing.Font("Elephant", 30F);
             this.productNameLabel.ForeColor = System.Drawing.SystemColors.InfoText;
             this.productNameLabel.Location = new System.Drawing.Point(14, -2);
             this.productNameLabel.Name = "productNameLabel";
