@@ -2,7 +2,7 @@
 // Usage: Speaker.exe NAME ADDRESS PORT
 // It publishes "NAME<*>ADDRESS:PORT" as a _netaudio._tcp service with avahi-publish, withdrawn when
 // it stops, and serves each client on ADDRESS:PORT+1 an ICY reply with a streaming 16-bit stereo
-// PCM WAVE tone: a burst first, then real time; the left channel at 8 % and the right at 4 % of
+// PCM WAVE tone: a burst first, then real time; the left channel at 80 % and the right at 40 % of
 // full scale; a StreamTitle that changes every few seconds. It prints each request's first line and
 // User-Agent, and each client that goes. Enter, or the end of its input, stops it.
 using System;
