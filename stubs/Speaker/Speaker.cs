@@ -43,6 +43,26 @@ namespace Speaker
             publish.Kill();
         }
 
+        /// <summary>
+        /// The header of a 16-bit stereo PCM WAVE stream. RIFF and data sizes are unknown for a
+        /// stream that does not end.
+        /// </summary>
+        internal static void WriteWaveHeader(BinaryWriter w)
+        {
+            w.Write(Encoding.ASCII.GetBytes("RIFF"));
+            w.Write(-1);
+            w.Write(Encoding.ASCII.GetBytes("WAVEfmt "));
+            w.Write(16);
+            w.Write((short)1);
+            w.Write((short)2);
+            w.Write(Rate);
+            w.Write(BytesPerSecond);
+            w.Write((short)4);
+            w.Write((short)16);
+            w.Write(Encoding.ASCII.GetBytes("data"));
+            w.Write(-1);
+        }
+
         private static void Serve(TcpClient client)
         {
             using (client)
@@ -60,19 +80,7 @@ namespace Speaker
                 net.Write(reply, 0, reply.Length);
                 MemoryStream wave = new MemoryStream();
                 BinaryWriter w = new BinaryWriter(wave);
-                // RIFF and data sizes are unknown for a stream that does not end.
-                w.Write(Encoding.ASCII.GetBytes("RIFF"));
-                w.Write(-1);
-                w.Write(Encoding.ASCII.GetBytes("WAVEfmt "));
-                w.Write(16);
-                w.Write((short)1);
-                w.Write((short)2);
-                w.Write(Rate);
-                w.Write(BytesPerSecond);
-                w.Write((short)4);
-                w.Write((short)16);
-                w.Write(Encoding.ASCII.GetBytes("data"));
-                w.Write(-1);
+                WriteWaveHeader(w);
                 Stopwatch time = Stopwatch.StartNew();
                 long frame = 0;
                 int untilMeta = MetaInt;

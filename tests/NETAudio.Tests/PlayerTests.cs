@@ -168,18 +168,8 @@ namespace NETAudio.Tests
                 {
                     // A WAVE stream of unknown length that sends 25 ms of sound and then nothing.
                     BinaryWriter w = new BinaryWriter(client.GetStream());
-                    w.Write(Encoding.ASCII.GetBytes("ICY 200 OK\r\n\r\nRIFF"));
-                    w.Write(-1);
-                    w.Write(Encoding.ASCII.GetBytes("WAVEfmt "));
-                    w.Write(16);
-                    w.Write((short)1);
-                    w.Write((short)2);
-                    w.Write(48000);
-                    w.Write(192000);
-                    w.Write((short)4);
-                    w.Write((short)16);
-                    w.Write(Encoding.ASCII.GetBytes("data"));
-                    w.Write(-1);
+                    w.Write(Encoding.ASCII.GetBytes("ICY 200 OK\r\n\r\n"));
+                    global::Speaker.Program.WriteWaveHeader(w);
                     w.Write(new byte[4800]);
                     IAsyncResult status = player.Form.BeginInvoke((Func<string>)(() => player.Get<Label>("Status").Text));
                     Assert.True(status.AsyncWaitHandle.WaitOne(5000), "the window froze while buffering");
