@@ -330,7 +330,7 @@ namespace NETAudio
         private void InitializeComponent()
         {
             this.components = new System.ComponentModel.Container();
-            System.ComponentModel.ComponentResourceManager a = new System.ComponentModel.ComponentResourceManager(typeof(NETAudioPlayer));
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(NETAudioPlayer));
             this.button1 = new System.Windows.Forms.Button();
             this.textBox1 = new System.Windows.Forms.TextBox();
             this.statusBar1 = new System.Windows.Forms.StatusBar();
@@ -612,7 +612,7 @@ namespace NETAudio
             // RefreshButton
             // 
             this.RefreshButton.Cursor = System.Windows.Forms.Cursors.Default;
-            this.RefreshButton.Image = ((System.Drawing.Image)(a.GetObject("RefreshButton.Image")));
+            this.RefreshButton.Image = ((System.Drawing.Image)(resources.GetObject("RefreshButton.Image")));
             this.RefreshButton.Location = new System.Drawing.Point(4, 345);
             this.RefreshButton.Name = "RefreshButton";
             this.RefreshButton.Size = new System.Drawing.Size(25, 25);
@@ -647,7 +647,7 @@ namespace NETAudio
             // 
             this.NETAudioPanel.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
             this.NETAudioPanel.BackColor = System.Drawing.Color.Transparent;
-            this.NETAudioPanel.BackgroundImage = ((System.Drawing.Image)(a.GetObject("NETAudioPanel.BackgroundImage")));
+            this.NETAudioPanel.BackgroundImage = ((System.Drawing.Image)(resources.GetObject("NETAudioPanel.BackgroundImage")));
             this.NETAudioPanel.BackgroundImageLayout = System.Windows.Forms.ImageLayout.None;
             this.NETAudioPanel.Location = new System.Drawing.Point(67, 346);
             this.NETAudioPanel.Name = "NETAudioPanel";
@@ -658,7 +658,7 @@ namespace NETAudio
             // activityIndicator
             // 
             this.activityIndicator.BackColor = System.Drawing.Color.Transparent;
-            this.activityIndicator.Image = ((System.Drawing.Image)(a.GetObject("activityIndicator.Image")));
+            this.activityIndicator.Image = ((System.Drawing.Image)(resources.GetObject("activityIndicator.Image")));
             this.activityIndicator.InitialImage = null;
             this.activityIndicator.Location = new System.Drawing.Point(29, 342);
             this.activityIndicator.Name = "activityIndicator";
@@ -914,7 +914,7 @@ namespace NETAudio
             this.Controls.Add(this.servicesList);
             this.Controls.Add(this.pictureBox1);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.Fixed3D;
-            this.Icon = ((System.Drawing.Icon)(a.GetObject("$this.Icon")));
+            this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
             this.MaximizeBox = false;
             this.Name = "NETAudioPlayer";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
