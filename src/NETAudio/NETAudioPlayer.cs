@@ -145,10 +145,10 @@ namespace NETAudio
         private void nsBrowser_DidFindService(NetServiceBrowser browser, NetService service, bool moreComing)
         {
             service.StartMonitoring();
-            string password; // NetService Name is a string comprised of name,password,IP,PORT.(the string beginning with <*> is extracted from the full NetService Name property.)
+            string speakerName; // NetService Name is a string comprised of name,password,IP,PORT.(the string beginning with <*> is extracted from the full NetService Name property.)
             string ip; // net address
             int port;
-            bool listed = TryParseServiceName(service.Name, out password, out ip, out port);
+            bool listed = TryParseServiceName(service.Name, out speakerName, out ip, out port);
             // A skipped service that ends a batch still lets the waiting ones through.
             if (!listed && (moreComing || waitingAdd.Count == 0))
             {
@@ -173,7 +173,7 @@ namespace NETAudio
             {
                 // Both items Tag the same NetService, so the remove handler can find them in each
                 // list by reference.
-                ListViewItem add = new ListViewItem(password);
+                ListViewItem add = new ListViewItem(speakerName);
                 ListViewItem ipadd = new ListViewItem(service.Name);
                 add.Tag = service;
                 ipadd.Tag = service;
@@ -233,9 +233,9 @@ namespace NETAudio
             {
                 // A name without "<*>" yields null and never matches the speaker that is playing.
                 int nameindex = service.Name.IndexOf("<*>");
-                string password = nameindex >= 0 ? service.Name.Remove(nameindex) : null;
+                string speakerName = nameindex >= 0 ? service.Name.Remove(nameindex) : null;
 
-                if (password != null && _lastSpeakerPlaying == password)
+                if (speakerName != null && _lastSpeakerPlaying == speakerName)
                 {
                     ActivityLED.Image = Properties.Resources.led_red_10;
                 }
