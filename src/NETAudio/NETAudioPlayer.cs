@@ -1056,11 +1056,11 @@ namespace NETAudio
 
                 _tagInfo = new TAG_INFO(_url);
 
-                BASS_CHANNELINFO fx = Bass.BASS_ChannelGetInfo(_Stream);
+                BASS_CHANNELINFO info = Bass.BASS_ChannelGetInfo(_Stream);
 
                 // A stream opened by the first call can still be WMA through the plugin; the
                 // channel type picks the buffering loop.
-                if (fx.ctype == BASSChannelType.BASS_CTYPE_STREAM_WMA)
+                if (info.ctype == BASSChannelType.BASS_CTYPE_STREAM_WMA)
                 {
                     wma = true;
                 }
