@@ -1095,10 +1095,10 @@ namespace NETAudio
                     while (true)
                     {
                         // A percentage of the WMA buffer; -1 means the position is not available.
-                        long tmp = Bass.BASS_StreamGetFilePosition(_Stream, BASSStreamFilePosition.BASS_FILEPOS_WMA_BUFFER);
-                        if (tmp == -1 || tmp > 75)
+                        long progress = Bass.BASS_StreamGetFilePosition(_Stream, BASSStreamFilePosition.BASS_FILEPOS_WMA_BUFFER);
+                        if (progress == -1 || progress > 75)
                             break;  // done, or something's gone wrong!
-                        this.Status.Text = string.Format("BUFFERING {0}%", tmp);
+                        this.Status.Text = string.Format("BUFFERING {0}%", progress);
                         this.ActivityLED.Image = Properties.Resources.led_amber_10;
                         Application.DoEvents();
                     }
