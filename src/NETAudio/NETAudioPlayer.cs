@@ -1356,8 +1356,8 @@ namespace NETAudio
         #region Show About Box
         private void InfoButton_Click(object sender, EventArgs e)
         {
-            AboutBox x = new AboutBox();
-            x.ShowDialog();
+            AboutBox aboutBox = new AboutBox();
+            aboutBox.ShowDialog();
         }
         #endregion 
 
